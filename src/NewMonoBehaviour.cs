@@ -1,0 +1,36 @@
+using System.IO;
+using UnityEngine;
+using UnityEngine.UI;
+
+public class NewMonoBehaviour : MonoBehaviour
+{
+    [SerializeField] private Button TestButton;
+
+    // Start is called before the first frame
+    void Start()
+    {
+
+    }
+
+    /// <summary>
+    /// Loads the bundled PDF from StreamingAssets and hands its bytes to PrintPDFPlugin.Print.
+    /// </summary>
+    public void OpenPDF()
+    {
+        FileStream openPath = File.OpenRead(Path.Combine(Application.streamingAssetsPath, "HPS_v10.pdf"));
+        MemoryStream pdfStream;
+        pdfStream = new MemoryStream();
+        openPath.CopyTo(pdfStream);
+
+        // The bytes come from the MemoryStream after the whole file has been copied into it.
+        byte[] pdfBytes = pdfStream.GetBuffer();
+
+       PrintPDFPlugin.Print(pdfBytes);
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+
+    }
+}

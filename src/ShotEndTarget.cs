@@ -1,0 +1,11 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Marker component with no behaviour.
+/// </summary>
+public class ShotEndTarget : MonoBehaviour
+{
+
+
+}

@@ -1,0 +1,7 @@
+namespace Zenlanix.Flight
+{
+    /// <summary>
+    /// Otpions for the line visualization during the flight
+    /// </summary>
+    public enum LineRenderingType { IsometricViewLine, RangeViewLine, FlightViewLine }
+}
