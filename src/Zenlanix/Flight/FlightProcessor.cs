@@ -38,7 +38,7 @@ namespace Zenlanix.Flight
             return ConvertToVector3(projectileData.FlightWithSpin);
         }
 
-        private (List<Vector3> positions, List<Vector3> velocities, Vector3 impactOffset) ConvertToVector3(PRIBEVIO.BallPosition[] positions)
+        private (List<Vector3> positions, List<Vector3> velocities, Vector3 impactOffset) ConvertToVector3(FSS.BallPosition[] positions)
         {
             // Without a camera nothing can be aligned, so an empty result is returned rather than
             // unrotated points.

@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using FlightEquation.API;
 using Zenlanix.EventSystem;
 using Zenlanix.Extensions;
 using Zenlanix.ShotProcessing;

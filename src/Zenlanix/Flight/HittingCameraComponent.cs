@@ -1,6 +1,6 @@
 using Zenlanix.EventSystem;
 using Zenlanix.SDK;
-using Zenlanix.SDK.SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
 using Zenlanix.Tools;
 using System.Collections;
 using UnityEngine;
@@ -145,14 +145,14 @@ namespace Zenlanix.Flight
 			CoreServiceLocator.Instance.DeviceEvents.OnHitZoneDataRecieved -= HandleOnHitZoneDataRecieved;
 		}
 
-		private void HandleOnHitZoneDataRecieved(PRIBEVIO.HitZoneData.PixelPoint obj)
+		private void HandleOnHitZoneDataRecieved(FSS.HitZoneData.PixelPoint obj)
 		{
 			// Device callbacks are queued so the camera is read and handed over on the main
 			// thread.
 			UnityMainThreadDispatcher.Instance().Enqueue(()=> CoreServiceLocator.Instance.ShotProcessingSystem.SetCameraData(_hittingViewCamera));
 		}
 
-		private void HandleOnDeviceConnected(PRIBEVIODeviceInfo info)
+		private void HandleOnDeviceConnected(FSSDeviceInfo info)
 		{
 			UnityMainThreadDispatcher.Instance().Enqueue(() => CoreServiceLocator.Instance.ShotProcessingSystem.SetCameraData(_hittingViewCamera));
 		}

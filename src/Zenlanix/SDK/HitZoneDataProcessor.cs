@@ -155,7 +155,7 @@ namespace Zenlanix.SDK
                     calculatedHitZones = new Vector2(_hitZoneDataGCQ.BallOnlyZoneDimensions.X, _hitZoneDataGCQ.BallOnlyZoneDimensions.Y);
                     break;
                 default:
-                    Tools.Logger.Log(Tools.Logger.LogType.Warning, "in HitZoneDataProcessor: not hitzone");
+                    Tools.Logger.LogWarning("in HitZoneDataProcessor: not hitzone");
                     break;
             }
             return calculatedHitZones;
@@ -268,11 +268,11 @@ namespace Zenlanix.SDK
                         break;
                 }
 
-                Zenlanix.Tools.Logger.Log(Tools.Logger.LogType.Info, $"HitzoneProcessor - OnDeviceConnection - pre GetHitzoneData()");
+                Zenlanix.Tools.Logger.Log($"HitzoneProcessor - OnDeviceConnection - pre GetHitzoneData()");
                 // Hit zone data is stored before the await, so ConvertPixelPoint can use it while
                 // the status request is still pending.
                 this._currentHitzoneData = fssDevice.GetHitZoneData();
-                Zenlanix.Tools.Logger.Log(Tools.Logger.LogType.Info, $"HitzoneProcessor - OnDeviceConnection - pre GetStatus()");
+                Zenlanix.Tools.Logger.Log($"HitzoneProcessor - OnDeviceConnection - pre GetStatus()");
                 ProcessHitZoneData(_currentHitzoneData, deviceModel);
                 var status = await fssDevice.GetStatusAsync();
 
@@ -288,11 +288,11 @@ namespace Zenlanix.SDK
             }
             else
             {
-                Tools.Logger.Log(Tools.Logger.LogType.Warning, $"HitzoneProcessor - HandleDeviceConnection - CreateGC2HitZoneData");
+                Tools.Logger.LogWarning($"HitzoneProcessor - HandleDeviceConnection - CreateGC2HitZoneData");
                 CreateGC2HitZoneData();
             }
 
-            Tools.Logger.Log(Tools.Logger.LogType.Warning, $"HitzoneProcessor - HandleDeviceConnection - end");
+            Tools.Logger.LogWarning($"HitzoneProcessor - HandleDeviceConnection - end");
         }
 
         /// <summary>
@@ -339,7 +339,7 @@ namespace Zenlanix.SDK
                 OnHitZoneStatusProcessed?.Invoke(sender, status);
             }
 
-            Zenlanix.Tools.Logger.Log(Tools.Logger.LogType.Info, $"HitzoneProcessor - HandleStatusData - end");
+            Zenlanix.Tools.Logger.Log($"HitzoneProcessor - HandleStatusData - end");
         }
     }
 }

@@ -1,5 +1,5 @@
 using FSS;
-using SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
 using System;
 namespace Zenlanix.SDK
 {

@@ -1,4 +1,4 @@
-using SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
 using FSS;
 using System.Collections.Generic;
 using System.Threading.Tasks;

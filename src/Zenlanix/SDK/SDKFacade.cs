@@ -1103,7 +1103,7 @@ namespace Zenlanix.SDK
         /// </summary>
         /// <returns>The device.</returns>
         /// <param name="fssDeviceInfo">Device info.</param>
-        public async Task<(bool connectSuccess, SDKDataModel.FSSDeviceInfo updatedDevice)> ConnectDevice(SDKDataModel.FSSDeviceInfo fssDeviceInfo)
+        public async Task<(bool deviceConnected, SDKDataModel.FSSDeviceInfo fssDeviceInfo)> ConnectDevice(SDKDataModel.FSSDeviceInfo fssDeviceInfo)
         {
             bool connectSuccess = await sdk.ConnectDeviceAsync(fssDeviceInfo.DeviceObject);
 

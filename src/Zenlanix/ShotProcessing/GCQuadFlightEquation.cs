@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 
 #region
-using FlightEquationAPI;
 
 using FSS;
 #endregion

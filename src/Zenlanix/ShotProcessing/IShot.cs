@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using Zenlanix.Extensions;
 using FSS;
 using FSXLiveClient.Models;
+using BallData = FSXLiveClient.Models.BallData;
+using ClubData = FSXLiveClient.Models.ClubData;
+using AltimeterData = FSS.AltimeterData;
 
 namespace Zenlanix.ShotProcessing
 {

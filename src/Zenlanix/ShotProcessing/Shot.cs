@@ -4,7 +4,7 @@ using Zenlanix.Extensions;
 using SQLite;
 using FSXLiveClient.Models;
 using Zenlanix.SDK;
-using Zenlanix.SDK.SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
 using FSS;
 using BallData = FSXLiveClient.Models.BallData;
 using ClubData = FSXLiveClient.Models.ClubData;

@@ -4,7 +4,7 @@ using System.Linq;
 using Zenlanix.Extensions;
 using Zenlanix.Flight;
 using Zenlanix.SDK;
-using Zenlanix.SDK.SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
 using Zenlanix.SDK.Utility;
 using Zenlanix.Tools;
 using UnityEngine;

@@ -1,6 +1,7 @@
 using FSS;
 using Zenlanix.SDK.GC2;
-using Zenlanix.SDK.SDKDataModel;
+using static Zenlanix.SDK.SDKDataModel;
+using ConnectionType = FSS.ConnectionType;
 using System;
 
 namespace Assets.Scripts.Zenlanix.Extensions
@@ -46,7 +47,7 @@ namespace Assets.Scripts.Zenlanix.Extensions
                         return ConnectionType.CTNone;
                     case GC2Device.ConnectionType.BLUETOOTH_CONNECTION:
                         return ConnectionType.CTBluetooth;
-                    case GC2Device.ConnectionType.NULL_CONNECTION:
+                    case GC2Device.ConnectionType.CONNECTION_UNDEFINED:
                     default:
                         return ConnectionType.CTUnknown;
                 }

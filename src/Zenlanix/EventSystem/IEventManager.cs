@@ -1,0 +1,7 @@
+namespace Zenlanix.EventSystem
+{
+    public interface IEventManager
+    {
+        T GetEvent<T>();
+    }
+}
