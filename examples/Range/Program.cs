@@ -5,7 +5,6 @@ using System.Linq;
 using FSS;
 using UnityEngine;
 using Zenlanix.SDK;
-using Zenlanix.ShotProcessing;
 using Zenlanix.Tools;
 
 namespace Range
@@ -16,66 +15,78 @@ namespace Range
     /// </summary>
     public static class Program
     {
-        public const string Usage = "usage: Range speed=<mph> launch=<deg> azimuth=<deg> [backspin=<rpm> sidespin=<rpm>] " +
+        public const string Usage = "usage: Range speed=<mph> launch=<deg> [azimuth=<deg>] " +
                                     "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>]";
 
         public static int Main(string[] args)
         {
-            Dictionary<string, float> shot;
-            try
-            {
-                shot = args.Select(a => a.Split('=')).ToDictionary(p => p[0], p => float.Parse(p[1], CultureInfo.InvariantCulture));
-            }
-            catch (Exception)
-            {
-                Console.Error.WriteLine(Usage);
-                return 2;
-            }
-            if (!shot.ContainsKey("speed") || !shot.ContainsKey("launch"))
+            var options = args.Where(a => a.Contains('=')).ToDictionary(a => a.Split('=')[0], a => a.Substring(a.IndexOf('=') + 1));
+            if (!options.ContainsKey("speed") || !options.ContainsKey("launch") || options.Values.Any(v => v.Length == 0))
             {
                 Console.Error.WriteLine(Usage);
                 return 2;
             }
 
-            var scene = RangeScene.Load();
+            RangeScene.Load();
             EngineLoop.RunFrame();
+            PrintShotEvents();
+            RunLaunchMonitor(options);
+            return 0;
+        }
+
+        private static void PrintShotEvents()
+        {
             var shots = CoreServiceLocator.Instance.ShotProcessingSystem;
             shots.OnShotTaken += s => Console.WriteLine(
                 $"Shot: ball speed {s.BallData.BallSpeed_MS:0.00} m/s, launch {s.BallData.Elevation_DEG:0.0} deg, azimuth {s.BallData.Azimuth_DEG:0.0} deg, " +
                 $"carry {s.BallData.FlightCarryDistance_M:0.0} m, apex {s.BallData.FlightMaxHeight_M:0.0} m, offline {s.BallData.FlightOfflineDistance_M:0.0} m");
             shots.OnClubProcessed += s => Console.WriteLine(
                 $"Club: club speed {s.ClubData.ClubSpeed_MS:0.00} m/s, smash factor {s.ClubData.Efficiency:0.00}, face to path {s.FaceToPath:0.0} deg");
+        }
 
+        private static void RunLaunchMonitor(Dictionary<string, string> options)
+        {
+            var facade = (SDKFacade)CoreServiceLocator.Instance.SDKDataSource;
+            var device = ConnectLaunchMonitor(facade, options);
+            HitShot(device, options);
+            SDK.UnplugAll();
+            EngineLoop.RunFrames(2);
+        }
+
+        /// <summary>Plugs in the stand-in launch monitor and connects it through SDKFacade.</summary>
+        private static Device ConnectLaunchMonitor(SDKFacade facade, Dictionary<string, string> options)
+        {
             var device = new Device("GCQuad Range", "GCQ-0001", DeviceInfo.DeviceTypes.GCQ, ConnectionType.CTUsb);
             SDK.PlugIn(device);
-            var facade = (SDKFacade)CoreServiceLocator.Instance.SDKDataSource;
             var found = facade.SearchForDevices().Result;
             Console.WriteLine("Devices: " + string.Join(", ", found.Select(d => d.Name + " " + d.Serial)));
             var connected = facade.ConnectDevice(new SDKDataModel.FSSDeviceInfo(found[0])).Result;
             Console.WriteLine($"Connected: {connected.deviceConnected} {connected.fssDeviceInfo.DeviceSerial}");
             EngineLoop.RunFrames(2);
+            return device;
+        }
 
-            device.ReportLaunch(shot["speed"], shot["launch"], Get(shot, "azimuth"));
+        /// <summary>The device reports the shot: launch, then club data, each followed by a few frames.</summary>
+        private static void HitShot(Device device, Dictionary<string, string> options)
+        {
+            device.ReportLaunch(Get(options, "speed"), Get(options, "launch"), Get(options, "azimuth"));
             EngineLoop.RunFrames(5);
-            if (shot.ContainsKey("club"))
+            if (options.ContainsKey("club"))
             {
                 device.ReportClub(new ClubData
                 {
-                    ClubSpeedMPH = shot["club"],
-                    ClubSpeedAtImpactMPH = shot["club"],
-                    FaceAngleDeg = Get(shot, "face"),
-                    HorizontalPathDeg = Get(shot, "path"),
-                    VerticalPathDeg = Get(shot, "attack"),
-                    LoftDeg = Get(shot, "loft")
+                    ClubSpeedMPH = Get(options, "club"),
+                    ClubSpeedAtImpactMPH = Get(options, "club"),
+                    FaceAngleDeg = Get(options, "face"),
+                    HorizontalPathDeg = Get(options, "path"),
+                    VerticalPathDeg = Get(options, "attack"),
+                    LoftDeg = Get(options, "loft")
                 });
                 EngineLoop.RunFrames(5);
             }
-
-            SDK.UnplugAll();
-            EngineLoop.RunFrames(2);
-            return 0;
         }
 
-        private static float Get(Dictionary<string, float> shot, string key) => shot.TryGetValue(key, out var v) ? v : 0f;
+        private static float Get(Dictionary<string, string> options, string key) =>
+            options.TryGetValue(key, out var v) ? float.Parse(v, CultureInfo.InvariantCulture) : 0f;
     }
 }
