@@ -16,7 +16,7 @@ namespace Range
     public static class Program
     {
         public const string Usage = "usage: Range speed=<mph> launch=<deg> [azimuth=<deg>] " +
-                                    "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>]";
+                                    "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>] [kind=gc2|gc2-usb]";
 
         public static int Main(string[] args)
         {
@@ -30,7 +30,12 @@ namespace Range
             RangeScene.Load();
             EngineLoop.RunFrame();
             PrintShotEvents();
-            RunLaunchMonitor(options);
+            switch (options.TryGetValue("kind", out var kind) ? kind : "")
+            {
+                case "gc2": Gc2Example.RunIosBridge(options); break;
+                case "gc2-usb": Gc2Example.RunUsb(options); break;
+                default: RunLaunchMonitor(options); break;
+            }
             return 0;
         }
 

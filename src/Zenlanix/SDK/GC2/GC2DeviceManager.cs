@@ -197,6 +197,7 @@ namespace Zenlanix.SDK.GC2
         public void OnReceivedString(string deviceName, string message)
         {
             Logger.Log("GC2-DEBUG On Received Ball Data from " + deviceName + ":" + message);
+            GC2Manager.instance.HandleMessage(GetID(deviceName), message);
         }
 
         /// <summary>
@@ -225,6 +226,7 @@ namespace Zenlanix.SDK.GC2
         public void OnReceivedClubData(string deviceName, string message)
         {
             Logger.Log("GC2_DEBUG On Received Club Data from " + deviceName + ":" + message);
+            GC2Manager.instance.HandleClubData(GetID(deviceName), message);
         }
 
         /// <summary>

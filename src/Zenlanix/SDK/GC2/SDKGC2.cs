@@ -368,8 +368,6 @@ namespace Zenlanix.SDK.GC2
             // MaxLaunchMonitors, the limit passed to the library.
             IntPtr pLaunchMonitors = Marshal.AllocHGlobal(8 * Marshal.SizeOf(typeof(FS_LMON_STATUS)));
 
-            Marshal.StructureToPtr(lmMonStatus, pLaunchMonitors, false);
-
             // numberOfQuads receives the count. With none reported it stays 0 and the list ends
             // empty.
             FS_GetLaunchMonitors(pLaunchMonitors, MaxLaunchMonitors, ref numberOfQuads);
