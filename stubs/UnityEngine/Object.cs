@@ -218,6 +218,7 @@ namespace UnityEngine
             foreach (var g in Descendants(this).Reverse().ToList())
             {
                 bool wasActive = g.activeInHierarchy;
+                All.Remove(g); // as in Unity, an object being destroyed is no longer found (UniRx's dispatcher relies on it)
                 foreach (var c in g.components.ToList())
                 {
                     if (wasActive) EngineLoop.Deactivate(c);
@@ -225,7 +226,6 @@ namespace UnityEngine
                     c.destroyed = true;
                 }
                 g.destroyed = true;
-                All.Remove(g);
             }
             transform.SetParentInternal(null);
         }
