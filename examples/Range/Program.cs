@@ -16,7 +16,7 @@ namespace Range
     public static class Program
     {
         public const string Usage = "usage: Range speed=<mph> launch=<deg> [azimuth=<deg>] " +
-                                    "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>]";
+                                    "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>] [device=<name>]";
 
         public static int Main(string[] args)
         {
@@ -48,20 +48,59 @@ namespace Range
         {
             var facade = (SDKFacade)CoreServiceLocator.Instance.SDKDataSource;
             var device = ConnectLaunchMonitor(facade, options);
+            if (device == null)
+            {
+                SDK.UnplugAll();
+                Environment.Exit(2);
+            }
             HitShot(device, options);
-            SDK.UnplugAll();
+            facade.OnDeviceDisconnected += (sender, e) => Console.WriteLine("Disconnected: " + ((Device)sender).Name);
+            facade.DisconnectDevice(new SDKDataModel.FSSDeviceInfo(device));
             EngineLoop.RunFrames(2);
+            SDK.UnplugAll();
         }
 
-        /// <summary>Plugs in the stand-in launch monitor and connects it through SDKFacade.</summary>
+        /// <summary>
+        /// Plugs in the stand-in launch monitors (a GCQuad, then a GCHawk, each seeing a locked ball), lists
+        /// what the search finds and connects the first one, or the one named with device=, through
+        /// SDKFacade; prints its info and the status the hit-zone processor makes of it. Null when no
+        /// device has that name.
+        /// </summary>
         private static Device ConnectLaunchMonitor(SDKFacade facade, Dictionary<string, string> options)
         {
-            var device = new Device("GCQuad Range", "GCQ-0001", DeviceInfo.DeviceTypes.GCQ, ConnectionType.CTUsb);
-            SDK.PlugIn(device);
+            var quad = new Device("GCQuad", "GCQ-0001", DeviceInfo.DeviceTypes.GCQ, ConnectionType.CTUsb);
+            var hawk = new Device("GCHawk", "GCH-0001", DeviceInfo.DeviceTypes.GCH, ConnectionType.CTBluetooth);
+            foreach (var plugged in new[] { quad, hawk })
+            {
+                plugged.ReportStatus(StatusData.BallStatus.Locked, 200, 150);
+                SDK.PlugIn(plugged);
+            }
+
             var found = facade.SearchForDevices().Result;
-            Console.WriteLine("Devices: " + string.Join(", ", found.Select(d => d.Name + " " + d.Serial)));
-            var connected = facade.ConnectDevice(new SDKDataModel.FSSDeviceInfo(found[0])).Result;
-            Console.WriteLine($"Connected: {connected.deviceConnected} {connected.fssDeviceInfo.DeviceSerial}");
+            Console.WriteLine("Devices: " + string.Join(", ", found.Select(d => $"{d.Name} {d.Serial}")));
+            var device = options.TryGetValue("device", out var name)
+                ? found.FirstOrDefault(d => string.Equals(d.Name, name, StringComparison.OrdinalIgnoreCase))
+                : found.FirstOrDefault();
+            if (device == null)
+            {
+                Console.Error.WriteLine($"No device named {name}");
+                return null;
+            }
+
+            var hitZones = (HitZoneDataProcessor)CoreServiceLocator.Instance.HitZoneDataProcessor;
+            bool printed = false;
+            hitZones.SubscribeStatusDataProcess(true, (sender, status) =>
+            {
+                if (printed) return;
+                printed = true;
+                Console.WriteLine(
+                    $"Status: zone {hitZones.SelectedZoneType}, ball in view {hitZones.IsBallInView}, locked {hitZones.IsBallLocked}, " +
+                    $"club mode {status.BallClubMode}, {status.Handedness}" +
+                    (status.Balls.Count > 0 ? $", ball at {hitZones.ConvertPixelPoint(status.Balls[0])} in the zone" : ""));
+            });
+            var connected = facade.ConnectDevice(new SDKDataModel.FSSDeviceInfo(device)).Result;
+            Console.WriteLine($"Connected: {connected.deviceConnected} {device.Name} {connected.fssDeviceInfo.DeviceSerial} " +
+                              $"({connected.fssDeviceInfo.FSSDeviceType}, {device.ConnectionType}), altimeter {device.GetAltimeter()}");
             EngineLoop.RunFrames(2);
             return device;
         }

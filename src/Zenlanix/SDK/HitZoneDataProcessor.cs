@@ -125,16 +125,17 @@ namespace Zenlanix.SDK
 
         /// <summary>
         /// Returns the width and height of the selected zone, or (0, 0) with a warning for an
-        /// unmatched type. The GC2 data is created on demand here, which also switches the selected
-        /// type to GC2.
+        /// unmatched type. The GC2 data is created on demand here, keeping the selected type.
         /// </summary>
         public Vector2 GetHitZoneDimensions()
         {
 
             var calculatedHitZones = Vector2.zero;
 
+            var zoneType = SelectedZoneType;
             if (_hitZoneDataGC2 == null)
                 CreateGC2HitZoneData();
+            SelectedZoneType = zoneType;
 
             Zenlanix.Tools.Logger.Log($"HitzoneProcessor - GetHitZoneDimesions {SelectedZoneType} hitzoneZoneDataGCQ is null {_hitZoneDataGCQ == null} ");
 

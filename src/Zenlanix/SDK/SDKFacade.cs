@@ -1374,7 +1374,7 @@ namespace Zenlanix.SDK
                     FSS.FlightEquation fleq = new FSS.FlightEquation();
                     // Without stored altimeter data the flight equation keeps its default
                     // environment.
-                    if (projectileData.AltimeterData != null)
+                    if (shot.AltimeterData != null)
                     {
                         double tempF = ConvertTemperatureCToF(projectileData.AltimeterData.TemperatureDegC);
                         double pressurePsi = ConvertPressureMbarToPSI(projectileData.AltimeterData.PressureMbar);
@@ -1417,7 +1417,7 @@ namespace Zenlanix.SDK
                     };
 
                     FSS.FlightEquation fleq = new FSS.FlightEquation();
-                    if (projectileData.AltimeterData != null)
+                    if (shot.AltimeterData != null)
                     {
                         double tempF = ConvertTemperatureCToF(projectileData.AltimeterData.TemperatureDegC);
                         double pressurePsi = ConvertPressureMbarToPSI(projectileData.AltimeterData.PressureMbar);
@@ -1464,7 +1464,7 @@ namespace Zenlanix.SDK
 
         /// <summary>
         /// Always returns an object, never null. Without stored altimeter data its fields keep
-        /// their defaults, and the environment is still applied from them.
+        /// their defaults, and the callers keep the flight equation's default environment.
         /// </summary>
         private AltimeterData AltimeterProjectileDataFromShot(IShot shot)
         {
