@@ -218,7 +218,8 @@ namespace UnityEngine
             foreach (var g in Descendants(this).Reverse().ToList())
             {
                 bool wasActive = g.activeInHierarchy;
-                All.Remove(g); // as in Unity, an object being destroyed is no longer found (UniRx's dispatcher relies on it)
+                // As in Unity, an object being destroyed is no longer found (e.g. from OnDestroy).
+                All.Remove(g);
                 foreach (var c in g.components.ToList())
                 {
                     if (wasActive) EngineLoop.Deactivate(c);
