@@ -59,6 +59,7 @@ public class BallPhysicsDetectionUnity : MonoBehaviour, IBallPhysicsDetection
     /// <param name="other"></param>
     void OnTriggerEnter( Collider other )
     {
+        TriggerEnterListener?.Invoke( WrapUnityColliderToColliderFSX( other ) );
     }
     
     /// <summary>
@@ -86,6 +87,7 @@ public class BallPhysicsDetectionUnity : MonoBehaviour, IBallPhysicsDetection
     /// <param name="other"></param>
     void OnTriggerStay( Collider other )
     {
+        OnTriggerStayListener?.Invoke( WrapUnityColliderToColliderFSX( other ) );
     }
     
     /// <summary>

@@ -396,6 +396,7 @@ public class FlightSimulationFSXPro : FlightSimulation
         _turnoverIncreaseRoutine = StartCoroutine( TurnoverIncrease() );
         
         EventManager.Instance.GetEvent<OnFlightStatusEvent>().InvokeBool(true);
+        EventManager.Instance.InvokeBool<OnChaseCameraSwitchOnPhysics>(true);
     }
 
     protected override void OnBallFinishedRolling()

@@ -3,7 +3,9 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using FSS;
+using UniRx;
 using UnityEngine;
+using Zenlanix.Flight;
 using Zenlanix.SDK;
 using Zenlanix.Tools;
 
@@ -15,8 +17,11 @@ namespace Range
     /// </summary>
     public static class Program
     {
-        public const string Usage = "usage: Range speed=<mph> launch=<deg> [azimuth=<deg>] " +
+        public const string Usage = "usage: Range speed=<mph> launch=<deg> [azimuth=<deg>] [backspin=<rpm> sidespin=<rpm>] " +
                                     "[club=<mph> face=<deg> path=<deg> attack=<deg> loft=<deg>]";
+
+        /// <summary>Frames (0.02 s each) a shot may take to come to rest.</summary>
+        private const int MaxShotFrames = 5000;
 
         public static int Main(string[] args)
         {
@@ -66,10 +71,24 @@ namespace Range
             return device;
         }
 
-        /// <summary>The device reports the shot: launch, then club data, each followed by a few frames.</summary>
+        /// <summary>
+        /// The device reports the shot: launch, then spin, then club data, each followed by a few frames;
+        /// with the chase camera on, frames run until the ball comes to rest (or the frame limit).
+        /// </summary>
         private static void HitShot(Device device, Dictionary<string, string> options)
         {
+            var shots = CoreServiceLocator.Instance.ShotProcessingSystem;
+            shots.OnSpinProcessed += s => Console.WriteLine(
+                $"Spin: carry {s.BallData.FlightCarryDistance_M:0.0} m, apex {s.BallData.FlightMaxHeight_M:0.0} m, back {s.BallData.BackSpin_RPM:0} rpm, side {s.BallData.SideSpin_RPM:0} rpm, spin axis {s.SpinAxisDegrees:0.0} deg, total spin {s.BallData.TotalSpin_RPM:0} rpm");
+            shots.OnSimulatedTotalDistanceProcessed += s => Console.WriteLine(
+                $"Predicted: total distance {s.BallData.FlightTotalDistance_M:0.0} m, offline {s.BallData.FlightTotalOfflineDistance_M:0.0} m");
+            var ended = false;
+            using var subscription = FlightSimulation.OnShotEndedObservable.Subscribe(_ => ended = true);
+            UnityEngine.Object.FindObjectOfType<BallChaseView>().ChangeState(true);
+
             device.ReportLaunch(Get(options, "speed"), Get(options, "launch"), Get(options, "azimuth"));
+            EngineLoop.RunFrames(5);
+            device.ReportSpin(Get(options, "backspin"), Get(options, "sidespin"));
             EngineLoop.RunFrames(5);
             if (options.ContainsKey("club"))
             {
@@ -84,6 +103,15 @@ namespace Range
                 });
                 EngineLoop.RunFrames(5);
             }
+            if (!EngineLoop.RunUntil(() => ended, MaxShotFrames))
+            {
+                Console.WriteLine($"The ball did not come to rest within {MaxShotFrames} frames.");
+                return;
+            }
+            Console.WriteLine($"Rest: ball at {GameObject.Find("PhysicsProjectile").transform.position}");
+            var chase = UnityEngine.Object.FindObjectOfType<BallChaseView>().GetComponent<Camera>();
+            EngineLoop.RunUntil(() => !chase.enabled, MaxShotFrames);
+            Console.WriteLine($"Chase camera: at {chase.transform.position}, {(chase.enabled ? "still following" : "back at its start")}");
         }
 
         private static float Get(Dictionary<string, string> options, string key) =>

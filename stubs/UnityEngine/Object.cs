@@ -218,6 +218,8 @@ namespace UnityEngine
             foreach (var g in Descendants(this).Reverse().ToList())
             {
                 bool wasActive = g.activeInHierarchy;
+                // Gone from the world before OnDestroy runs: FindObjectOfType no longer finds it there.
+                All.Remove(g);
                 foreach (var c in g.components.ToList())
                 {
                     if (wasActive) EngineLoop.Deactivate(c);
@@ -225,7 +227,6 @@ namespace UnityEngine
                     c.destroyed = true;
                 }
                 g.destroyed = true;
-                All.Remove(g);
             }
             transform.SetParentInternal(null);
         }

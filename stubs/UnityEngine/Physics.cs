@@ -44,6 +44,13 @@ namespace UnityEngine
         /// <summary>The point of the collider nearest to p (p itself when inside).</summary>
         internal virtual Vector3 ClosestPoint(Vector3 p) => transform.position;
 
+        /// <summary>For a point inside: the nearest point of the surface and the outward normal there.</summary>
+        internal virtual Vector3 NearestSurfacePoint(Vector3 p, out Vector3 normal)
+        {
+            normal = Vector3.up;
+            return p;
+        }
+
         internal virtual bool Raycast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
             distance = 0f;
@@ -83,6 +90,28 @@ namespace UnityEngine
             var half = HalfExtents;
             var clamped = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
             return WorldCenter + transform.rotation * clamped;
+        }
+
+        internal override Vector3 NearestSurfacePoint(Vector3 p, out Vector3 normal)
+        {
+            var local = ToLocal(p);
+            var half = HalfExtents;
+            int axis = 0;
+            float depth = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float d = half[i] - Mathf.Abs(local[i]);
+                if (d < depth)
+                {
+                    depth = d;
+                    axis = i;
+                }
+            }
+            var localNormal = Vector3.zero;
+            localNormal[axis] = local[axis] < 0f ? -1f : 1f;
+            local[axis] = localNormal[axis] * half[axis];
+            normal = transform.rotation * localNormal;
+            return WorldCenter + transform.rotation * local;
         }
 
         internal override bool Raycast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
@@ -287,7 +316,8 @@ namespace UnityEngine
                         Notify(body, own, other, wasTouching ? "OnTriggerStay" : "OnTriggerEnter", null);
                         continue;
                     }
-                    var normal = inside ? Vector3.up : offset / distance;
+                    var normal = offset / distance;
+                    if (inside) closest = other.NearestSurfacePoint(center, out normal);
                     var relative = body.velocity;
                     body.transform.position = closest + normal * radius;
                     float into = Vector3.Dot(body.velocity, normal);

@@ -67,11 +67,17 @@ namespace Zenlanix.Flight
         private void OnEnable()
         {
             EventManager.Instance.GetEvent<OnFlightSimulatorInit>().objectEvent += SetTarget;
+            EventManager.Instance.GetEvent<OnChaseCameraMoveSimulation>().shotSimulationEvent += StartFollow;
+            EventManager.Instance.GetEvent<OnChaseCameraSwitchOnPhysics>().boolEvent += SetShotHit;
         }
         private void OnDisable()
         {
             EventManager.Instance.GetEvent<OnFlightSimulatorInit>().objectEvent -= SetTarget;
+            EventManager.Instance.GetEvent<OnChaseCameraMoveSimulation>().shotSimulationEvent -= StartFollow;
+            EventManager.Instance.GetEvent<OnChaseCameraSwitchOnPhysics>().boolEvent -= SetShotHit;
         }
+
+        private void SetShotHit(bool hit) => ShotHit = hit;
         
         void Awake()
         {
