@@ -276,14 +276,20 @@ namespace UnityEngine
         private static IEnumerable<Collider> Colliders() =>
             GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Usable).ToList();
 
-        /// <summary>Steps every non-kinematic body once.</summary>
+        /// <summary>Steps every non-kinematic body once; kinematic ones are left where they are.</summary>
         public static void Simulate(float step)
         {
             var colliders = Colliders().Where(c => c.attachedRigidbody == null).ToList();
             var bodies = GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
             foreach (var body in bodies)
             {
-                if (body.isKinematic || body.destroyed) continue;
+                if (body.destroyed) continue;
+                if (body.isKinematic)
+                {
+                    // A kinematic body touches nothing: the contacts it had end at the next step.
+                    foreach (var other in body.touching.ToList()) Leave(body, other);
+                    continue;
+                }
                 var v = body.velocity;
                 if (body.useGravity) v += gravity * step;
                 v *= Mathf.Clamp01(1f - body.drag * step);
@@ -302,12 +308,7 @@ namespace UnityEngine
                     bool wasTouching = body.touching.Contains(other);
                     if (!touchingNow)
                     {
-                        if (wasTouching)
-                        {
-                            body.touching.Remove(other);
-                            if (other.isTrigger) Notify(body, own, other, "OnTriggerExit", null);
-                            else Notify(body, own, other, "OnCollisionExit", MakeCollision(body, other, closest, Vector3.up, body.velocity));
-                        }
+                        if (wasTouching) Leave(body, other);
                         continue;
                     }
                     if (other.isTrigger)
@@ -326,6 +327,14 @@ namespace UnityEngine
                     Notify(body, own, other, wasTouching ? "OnCollisionStay" : "OnCollisionEnter", MakeCollision(body, other, closest, normal, relative));
                 }
             }
+        }
+
+        private static void Leave(Rigidbody body, Collider other)
+        {
+            body.touching.Remove(other);
+            var own = body.GetComponent<Collider>();
+            if (other.isTrigger) Notify(body, own, other, "OnTriggerExit", null);
+            else Notify(body, own, other, "OnCollisionExit", MakeCollision(body, other, other.ClosestPoint(body.transform.position), Vector3.up, body.velocity));
         }
 
         private static Collision MakeCollision(Rigidbody body, Collider other, Vector3 point, Vector3 normal, Vector3 relative) =>

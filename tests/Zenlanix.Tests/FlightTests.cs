@@ -76,6 +76,10 @@ namespace Zenlanix.Tests
             Assert.Same(shot, predicted);
             Assert.True(chase.enabled);
             Assert.True(total > shot.BallData.FlightCarryDistance_M, $"total {total}, carry {shot.BallData.FlightCarryDistance_M}");
+            // The tracer replays the flight, one sample per fixed step.
+            var tracer = UnityEngine.Object.FindObjectsOfType<LineRenderingComponent>().Single(l => l.name == "TracerDisplay1").GetLineRenderer();
+            EngineLoop.RunFrames(25);
+            Assert.InRange(tracer.positionCount, 20, 40);
             Assert.True(EngineLoop.RunUntil(() => ended != null, 5000));
             Assert.Same(shot, ended);
             var ball = _scene.PhysicsBall;
