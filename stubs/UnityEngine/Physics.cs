@@ -44,6 +44,13 @@ namespace UnityEngine
         /// <summary>The point of the collider nearest to p (p itself when inside).</summary>
         internal virtual Vector3 ClosestPoint(Vector3 p) => transform.position;
 
+        /// <summary>For a point inside: the nearest point of the surface and the outward normal there.</summary>
+        internal virtual Vector3 NearestSurfacePoint(Vector3 p, out Vector3 normal)
+        {
+            normal = Vector3.up;
+            return p;
+        }
+
         internal virtual bool Raycast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
         {
             distance = 0f;
@@ -83,6 +90,28 @@ namespace UnityEngine
             var half = HalfExtents;
             var clamped = new Vector3(Mathf.Clamp(local.x, -half.x, half.x), Mathf.Clamp(local.y, -half.y, half.y), Mathf.Clamp(local.z, -half.z, half.z));
             return WorldCenter + transform.rotation * clamped;
+        }
+
+        internal override Vector3 NearestSurfacePoint(Vector3 p, out Vector3 normal)
+        {
+            var local = ToLocal(p);
+            var half = HalfExtents;
+            int axis = 0;
+            float depth = float.PositiveInfinity;
+            for (int i = 0; i < 3; i++)
+            {
+                float d = half[i] - Mathf.Abs(local[i]);
+                if (d < depth)
+                {
+                    depth = d;
+                    axis = i;
+                }
+            }
+            var localNormal = Vector3.zero;
+            localNormal[axis] = local[axis] < 0f ? -1f : 1f;
+            local[axis] = localNormal[axis] * half[axis];
+            normal = transform.rotation * localNormal;
+            return WorldCenter + transform.rotation * local;
         }
 
         internal override bool Raycast(Ray ray, float maxDistance, out float distance, out Vector3 normal)
@@ -247,14 +276,20 @@ namespace UnityEngine
         private static IEnumerable<Collider> Colliders() =>
             GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Collider>()).Where(c => c.Usable).ToList();
 
-        /// <summary>Steps every non-kinematic body once.</summary>
+        /// <summary>Steps every non-kinematic body once; kinematic ones are left where they are.</summary>
         public static void Simulate(float step)
         {
             var colliders = Colliders().Where(c => c.attachedRigidbody == null).ToList();
             var bodies = GameObject.All.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
             foreach (var body in bodies)
             {
-                if (body.isKinematic || body.destroyed) continue;
+                if (body.destroyed) continue;
+                if (body.isKinematic)
+                {
+                    // A kinematic body touches nothing: the contacts it had end at the next step.
+                    foreach (var other in body.touching.ToList()) Leave(body, other);
+                    continue;
+                }
                 var v = body.velocity;
                 if (body.useGravity) v += gravity * step;
                 v *= Mathf.Clamp01(1f - body.drag * step);
@@ -273,12 +308,7 @@ namespace UnityEngine
                     bool wasTouching = body.touching.Contains(other);
                     if (!touchingNow)
                     {
-                        if (wasTouching)
-                        {
-                            body.touching.Remove(other);
-                            if (other.isTrigger) Notify(body, own, other, "OnTriggerExit", null);
-                            else Notify(body, own, other, "OnCollisionExit", MakeCollision(body, other, closest, Vector3.up, body.velocity));
-                        }
+                        if (wasTouching) Leave(body, other);
                         continue;
                     }
                     if (other.isTrigger)
@@ -287,7 +317,8 @@ namespace UnityEngine
                         Notify(body, own, other, wasTouching ? "OnTriggerStay" : "OnTriggerEnter", null);
                         continue;
                     }
-                    var normal = inside ? Vector3.up : offset / distance;
+                    var normal = offset / distance;
+                    if (inside) closest = other.NearestSurfacePoint(center, out normal);
                     var relative = body.velocity;
                     body.transform.position = closest + normal * radius;
                     float into = Vector3.Dot(body.velocity, normal);
@@ -296,6 +327,14 @@ namespace UnityEngine
                     Notify(body, own, other, wasTouching ? "OnCollisionStay" : "OnCollisionEnter", MakeCollision(body, other, closest, normal, relative));
                 }
             }
+        }
+
+        private static void Leave(Rigidbody body, Collider other)
+        {
+            body.touching.Remove(other);
+            var own = body.GetComponent<Collider>();
+            if (other.isTrigger) Notify(body, own, other, "OnTriggerExit", null);
+            else Notify(body, own, other, "OnCollisionExit", MakeCollision(body, other, other.ClosestPoint(body.transform.position), Vector3.up, body.velocity));
         }
 
         private static Collision MakeCollision(Rigidbody body, Collider other, Vector3 point, Vector3 normal, Vector3 relative) =>
