@@ -130,7 +130,7 @@ namespace Range
             using var subscription = FlightSimulation.OnShotEndedObservable.Subscribe(_ => ended = true);
             UnityEngine.Object.FindObjectOfType<BallChaseView>().ChangeState(true);
 
-            device.ReportLaunch(Get(options, "speed"), Get(options, "launch"), Get(options, "azimuth"));
+            device.ReportLaunch(Get(options, "speed"), Get(options, "launch"), Get(options, "azimuth"), Get(options, "backspin"), Get(options, "sidespin"));
             EngineLoop.RunFrames(5);
             device.ReportSpin(Get(options, "backspin"), Get(options, "sidespin"));
             EngineLoop.RunFrames(5);

@@ -294,7 +294,7 @@ namespace FSS
         /// </summary>
         public bool ReportShot(float ballSpeedMph, float launchAngleDeg, float azimuthDeg, float backSpinRpm, float sideSpinRpm, ClubData club = null)
         {
-            if (!ReportLaunch(ballSpeedMph, launchAngleDeg, azimuthDeg))
+            if (!ReportLaunch(ballSpeedMph, launchAngleDeg, azimuthDeg, backSpinRpm, sideSpinRpm))
             {
                 return false;
             }
@@ -310,9 +310,10 @@ namespace FSS
 
         /// <summary>
         /// Host side: a new shot (the shot number goes up by one) leaves the ball spot at this speed and
-        /// these angles (HandleOnBallLaunch). The launch carries no spin; spin follows in ReportSpin.
+        /// these angles (HandleOnBallLaunch), with the spin the device measured at launch (none by default);
+        /// the spin data follows in ReportSpin.
         /// </summary>
-        public bool ReportLaunch(float ballSpeedMph, float launchAngleDeg, float azimuthDeg)
+        public bool ReportLaunch(float ballSpeedMph, float launchAngleDeg, float azimuthDeg, float backSpinRpm = 0f, float sideSpinRpm = 0f)
         {
             SDK sdk = ConnectedSdk;
             if (sdk == null)
@@ -329,7 +330,9 @@ namespace FSS
                     ShotNumber = _shotNumber,
                     BallSpeedMPH = ballSpeedMph,
                     LaunchAngleDeg = launchAngleDeg,
-                    AzimuthDeg = azimuthDeg
+                    AzimuthDeg = azimuthDeg,
+                    BackSpinRPM = backSpinRpm,
+                    SideSpinRPM = sideSpinRpm
                 };
                 _lastSpin = null;
                 launch = CopyOf(_lastLaunch);
