@@ -4,6 +4,7 @@
 // Plain, from the values the host gives it. Devices are not rebuilt.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using System.Threading.Tasks;
 
 namespace FSS
@@ -491,57 +492,8 @@ namespace FSS
             }
         }
 
-        private static BallLaunch CopyOf(BallLaunch launch)
-        {
-            return new BallLaunch
-            {
-                ShotNumber = launch.ShotNumber,
-                BallSpeedMPH = launch.BallSpeedMPH,
-                LaunchAngleDeg = launch.LaunchAngleDeg,
-                AzimuthDeg = launch.AzimuthDeg,
-                BackSpinRPM = launch.BackSpinRPM,
-                SideSpinRPM = launch.SideSpinRPM,
-                RifleAxisDeg = launch.RifleAxisDeg,
-                TimeSinceContact_ms = launch.TimeSinceContact_ms,
-                LaunchFlags = launch.LaunchFlags,
-                WorldStartXmm = launch.WorldStartXmm,
-                WorldStartYmm = launch.WorldStartYmm,
-                WorldStartZmm = launch.WorldStartZmm
-            };
-        }
-
-        private static SpinData CopyOf(SpinData spin)
-        {
-            return new SpinData
-            {
-                ShotNumber = spin.ShotNumber,
-                BackSpinRPM = spin.BackSpinRPM,
-                SideSpinRPM = spin.SideSpinRPM,
-                RifleAxisDeg = spin.RifleAxisDeg,
-                SpinIsValid = spin.SpinIsValid,
-                TimeSinceContact_ms = spin.TimeSinceContact_ms
-            };
-        }
-
-        private static ClubData CopyOf(ClubData club)
-        {
-            return new ClubData
-            {
-                ShotNumber = club.ShotNumber,
-                ClubSpeedMPH = club.ClubSpeedMPH,
-                ClubSpeedAtImpactMPH = club.ClubSpeedAtImpactMPH,
-                VerticalPathDeg = club.VerticalPathDeg,
-                HorizontalPathDeg = club.HorizontalPathDeg,
-                FaceAngleDeg = club.FaceAngleDeg,
-                LieDeg = club.LieDeg,
-                LoftDeg = club.LoftDeg,
-                EffectiveLoftDeg = club.EffectiveLoftDeg,
-                HorizontalImpact_mm = club.HorizontalImpact_mm,
-                VerticalImpact_mm = club.VerticalImpact_mm,
-                FAxisDeg = club.FAxisDeg,
-                ClosingRateDegSec = club.ClosingRateDegSec,
-                TimeSinceContactMS = club.TimeSinceContactMS
-            };
-        }
+        /// <summary>A copy of a data record, so what the handler gets is not changed by later reports.</summary>
+        private static T CopyOf<T>(T record) where T : class =>
+            (T)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(record, null);
     }
 }

@@ -32,8 +32,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception exception) => Console.Error.WriteLine("Exception: " + exception);
         public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
     }
 
     public static class Application
@@ -61,14 +59,10 @@ namespace UnityEngine
 
         public static string dataPath => Path.Combine(ProjectRoot, "src");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
-        public static string persistentDataPath => Path.Combine(Path.GetTempPath(), "Zenlanix");
         public static string version => Setting("ProjectSettings.asset", "bundleVersion");
         public static bool isPlaying => true;
 
         public static event Action quitting;
-
-        /// <summary>Host side: the program is quitting.</summary>
-        public static void Quit() => quitting?.Invoke();
 
         public static void SetStackTraceLogType(LogType logType, StackTraceLogType stackTraceType) { }
     }
@@ -83,7 +77,6 @@ namespace UnityEngine
 
         public static T FromJson<T>(string json) => Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json, Settings);
 
-        public static string ToJson(object obj) => Newtonsoft.Json.JsonConvert.SerializeObject(obj, Settings);
     }
 
     public struct LayerMask
@@ -101,8 +94,6 @@ namespace UnityEngine
         public static implicit operator LayerMask(int value) => new LayerMask { value = value };
 
         public static int NameToLayer(string layerName) => Array.IndexOf(Names, layerName) is int i && i >= 0 && layerName.Length > 0 ? i : -1;
-
-        public static string LayerToName(int layer) => layer >= 0 && layer < Names.Length ? Names[layer] : "";
 
         public static int GetMask(params string[] layerNames) =>
             layerNames.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (mask, l) => mask | (1 << l));

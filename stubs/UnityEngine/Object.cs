@@ -46,8 +46,6 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
-        public static void DestroyImmediate(Object obj) => Destroy(obj);
-
         public static void DontDestroyOnLoad(Object target) { }
 
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
@@ -98,7 +96,6 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject => this;
         public int layer { get; set; }
-        public string tag { get; set; } = "Untagged";
         public bool activeSelf => _activeSelf;
         public bool activeInHierarchy => _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
@@ -117,8 +114,6 @@ namespace UnityEngine
             }
             return All.FirstOrDefault(g => g.activeInHierarchy && g.name == name);
         }
-
-        public bool CompareTag(string tag) => this.tag == tag;
 
         internal void SetActiveSilently(bool value) => _activeSelf = value;
 
@@ -162,16 +157,6 @@ namespace UnityEngine
 
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
             Descendants(this).Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToArray();
-
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent)
-            {
-                var c = t.gameObject.GetComponent<T>();
-                if (c != null) return c;
-            }
-            return default;
-        }
 
         internal static IEnumerable<GameObject> Descendants(GameObject root)
         {
@@ -244,7 +229,6 @@ namespace UnityEngine
 
         public GameObject gameObject { get => _gameObject; internal set => _gameObject = value; }
         public Transform transform => _gameObject?.transform;
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public override string name { get => gameObject?.name; set { if (gameObject != null) gameObject.name = value; } }
 
@@ -254,8 +238,6 @@ namespace UnityEngine
         public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public bool CompareTag(string tag) => gameObject.CompareTag(tag);
         public void SendMessage(string methodName, object value = null) => gameObject.SendMessage(methodName, value);
 
         internal void DestroyComponent()
@@ -299,27 +281,13 @@ namespace UnityEngine
     {
         public Coroutine StartCoroutine(IEnumerator routine) => EngineLoop.StartCoroutine(this, routine);
 
-        public Coroutine StartCoroutine(string methodName)
-        {
-            var method = EngineLoop.FindMessage(GetType(), methodName);
-            return StartCoroutine((IEnumerator)method.Invoke(this, null));
-        }
-
         public void StopCoroutine(Coroutine routine) => EngineLoop.StopCoroutine(this, routine, null);
 
         public void StopCoroutine(IEnumerator routine) => EngineLoop.StopCoroutine(this, null, routine);
 
         public void StopAllCoroutines() => EngineLoop.StopCoroutine(this, null, null);
 
-        public void Invoke(string methodName, float time) => StartCoroutine(InvokeLater(methodName, time));
 
-        private IEnumerator InvokeLater(string methodName, float time)
-        {
-            yield return new WaitForSeconds(time);
-            EngineLoop.Send(this, methodName, null);
-        }
-
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object
@@ -373,7 +341,7 @@ namespace UnityEngine
 
         private static GameObject CloneTree(GameObject source, Dictionary<Object, Object> map)
         {
-            var clone = new GameObject(source.name) { layer = source.layer, tag = source.tag };
+            var clone = new GameObject(source.name) { layer = source.layer };
             clone.SetActiveSilently(source.activeSelf);
             map[source] = clone;
             map[source.transform] = clone.transform;

@@ -13,14 +13,6 @@ namespace UnityEngine
         Collide = 2
     }
 
-    public enum ForceMode
-    {
-        Force = 0,
-        Acceleration = 5,
-        Impulse = 1,
-        VelocityChange = 2
-    }
-
     public class PhysicMaterial : Object
     {
         public float bounciness;
@@ -183,7 +175,6 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public float drag { get; set; }
         public float angularDrag { get; set; } = 0.05f;
-        public float mass { get; set; } = 1f;
         public float maxAngularVelocity { get; set; } = 7f;
 
         public Vector3 position
@@ -197,20 +188,6 @@ namespace UnityEngine
             get => transform.rotation;
             set => transform.rotation = value;
         }
-
-        public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
-        {
-            if (isKinematic) return;
-            velocity += mode switch
-            {
-                ForceMode.Force => force * (Time.fixedDeltaTime / mass),
-                ForceMode.Acceleration => force * Time.fixedDeltaTime,
-                ForceMode.Impulse => force / mass,
-                _ => force
-            };
-        }
-
-        public void MovePosition(Vector3 position) => transform.position = position;
 
         internal readonly HashSet<Collider> touching = new HashSet<Collider>();
     }
