@@ -91,16 +91,12 @@ namespace FSS
     }
 
     /// <summary>
-    /// Where a launched ball meets the screen: ScreenX_m from the screen's centre line (positive to the
-    /// right), ScreenY_m above the floor, after TimeToImpact_s. ImpactScreenAboveGround is false when
-    /// the ball would reach the screen plane at or under the floor, or never reaches it.
+    /// Where a launched ball meets the screen: ImpactScreenAboveGround is false when the ball would
+    /// reach the screen plane at or under the floor, or never reaches it.
     /// </summary>
     public class ImpactData
     {
         public uint ShotNumber;
-        public float ScreenX_m;
-        public float ScreenY_m;
-        public float TimeToImpact_s;
         public bool ImpactScreenAboveGround;
         public float BackSpinRpm;
         public float SideSpinRpm;
@@ -113,7 +109,6 @@ namespace FSS
     /// </summary>
     public class BallPosition
     {
-        public double Time_s;
         public double X_meters;
         public double Y_meters;
         public double Z_meters;

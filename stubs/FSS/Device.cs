@@ -426,28 +426,8 @@ namespace FSS
                 isRightHanded = _handedness == StatusData.ShotDirection.RightHanded;
             }
 
-            ImpactData impact = ScreenAPI.ComputeImpact(launch, ScreenAPI.ModelOf(DeviceType), isRightHanded);
+            ImpactData impact = ScreenAPI.ComputeImpact(launch, isRightHanded);
             sdk.Raise("HandleOnImpact", this, new ImpactArgs(impact));
-            return true;
-        }
-
-        /// <summary>
-        /// Host side: the device reports an internal fault (HandleOnDeviceAssertData).
-        /// </summary>
-        public bool ReportAssert(string assertString, string endUserString)
-        {
-            SDK sdk = ConnectedSdk;
-            if (sdk == null)
-            {
-                return false;
-            }
-
-            var data = new DeviceAssertData
-            {
-                DeviceAssertString = assertString,
-                DeviceAssertEndUserString = endUserString
-            };
-            sdk.Raise("HandleOnDeviceAssertData", this, new DeviceAssertDataArgs(data));
             return true;
         }
 

@@ -137,9 +137,8 @@ namespace FSS
             double windX = _windSpeed_mps * Math.Sin(windDirection);
             double windZ = _windSpeed_mps * Math.Cos(windDirection);
 
-            double time = 0.0;
             double step = SampleInterval_s / StepsPerSample;
-            positions.Add(Sample(time, px, py, pz, vx, vy, vz));
+            positions.Add(Sample(px, py, pz, vx, vy, vz));
 
             while (positions.Count < maxPositions)
             {
@@ -168,8 +167,7 @@ namespace FSS
                     pz += vz * step;
                 }
 
-                time += SampleInterval_s;
-                positions.Add(Sample(time, px, py, pz, vx, vy, vz));
+                positions.Add(Sample(px, py, pz, vx, vy, vz));
 
                 if (py < endHeight)
                 {
@@ -180,11 +178,10 @@ namespace FSS
             return positions.ToArray();
         }
 
-        private static BallPosition Sample(double time, double x, double y, double z, double vx, double vy, double vz)
+        private static BallPosition Sample(double x, double y, double z, double vx, double vy, double vz)
         {
             return new BallPosition
             {
-                Time_s = time,
                 X_meters = x,
                 Y_meters = y,
                 Z_meters = z,

@@ -55,16 +55,11 @@ namespace FSS
         }
 
         /// <summary>
-        /// Host side: unplugs a device. A connected device is disconnected first, which raises
-        /// HandleOnDisconnect on the handler of the SDK it was connected through.
+        /// A connected device is disconnected first, which raises HandleOnDisconnect on the handler of
+        /// the SDK it was connected through.
         /// </summary>
-        public static void Unplug(Device device)
+        private static void Unplug(Device device)
         {
-            if (device == null)
-            {
-                throw new ArgumentNullException(nameof(device));
-            }
-
             lock (PlugLock)
             {
                 PluggedDevices.Remove(device);
@@ -78,7 +73,7 @@ namespace FSS
         }
 
         /// <summary>
-        /// Host side: unplugs every device, as Unplug does for each.
+        /// Host side: unplugs every device.
         /// </summary>
         public static void UnplugAll()
         {

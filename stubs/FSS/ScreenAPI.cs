@@ -1,5 +1,5 @@
 // Stand-in for the launch-monitor SDK (namespace FSS): the screen API, answering from one room
-// configuration (screen size, golfer eye height, ball spot and camera positions per device model and hand)
+// configuration (screen size, golfer eye height, ball spot and camera positions for each hand, one placement for every model)
 // that the host can replace or change, and computing where a launch meets the screen. Plain, drag-free.
 // Devices are not rebuilt.
 using System;
@@ -91,43 +91,12 @@ namespace FSS
             public double ScreenHeight_m = 2.5908;
             public double GolferEyeHeight_m = 1.6764;
 
+            /// <summary>The placement every model uses.</summary>
             public DeviceConfig GC2Config;
-            public DeviceConfig GCHawkConfig;
-            public DeviceConfig GC3Config;
-            public DeviceConfig GCQuadConfig;
-            public DeviceConfig LPiConfig;
-            public DeviceConfig FalconConfig;
 
             public RoomConfig()
             {
                 GC2Config = new DeviceConfig(GolferEyeHeight_m);
-                GCHawkConfig = new DeviceConfig(GolferEyeHeight_m);
-                GC3Config = new DeviceConfig(GolferEyeHeight_m);
-                GCQuadConfig = new DeviceConfig(GolferEyeHeight_m);
-                LPiConfig = new DeviceConfig(GolferEyeHeight_m);
-                FalconConfig = new DeviceConfig(GolferEyeHeight_m);
-            }
-
-            /// <summary>
-            /// The placement of a model. None and values that name no model use the GC2 placement.
-            /// </summary>
-            public DeviceConfig ConfigFor(Model model)
-            {
-                switch (model)
-                {
-                    case Model.GCHawk:
-                        return GCHawkConfig;
-                    case Model.GC3:
-                        return GC3Config;
-                    case Model.GCQuad:
-                        return GCQuadConfig;
-                    case Model.LPi:
-                        return LPiConfig;
-                    case Model.Falcon:
-                        return FalconConfig;
-                    default:
-                        return GC2Config;
-                }
             }
         }
 
@@ -168,7 +137,7 @@ namespace FSS
         /// </summary>
         public double[] DevicePositionMeters(Model model, bool isRightHanded)
         {
-            DeviceConfig config = GetRoomConfigCurrent().ConfigFor(model);
+            DeviceConfig config = GetRoomConfigCurrent().GC2Config;
             return ToArray(isRightHanded ? config.RightHandRoomOffset_m : config.LeftHandRoomOffset_m);
         }
 
@@ -177,7 +146,7 @@ namespace FSS
         /// </summary>
         public double[] CameraPositonMeters(Model model, bool isRightHanded)
         {
-            DeviceConfig config = GetRoomConfigCurrent().ConfigFor(model);
+            DeviceConfig config = GetRoomConfigCurrent().GC2Config;
             return ToArray(isRightHanded ? config.RightHandCameraPosition_m : config.LeftHandCameraPosition_m);
         }
 
@@ -192,7 +161,7 @@ namespace FSS
                 throw new ArgumentNullException(nameof(device));
             }
 
-            ImpactData impact = ComputeImpact(launch, ModelOf(device.DeviceType), device.IsRightHanded);
+            ImpactData impact = ComputeImpact(launch, device.IsRightHanded);
             _sdk.Raise("HandleOnImpact", device, new ImpactArgs(impact));
         }
 
@@ -202,7 +171,7 @@ namespace FSS
         /// </summary>
         public void NewGC2BallLaunch(BallLaunch launch, bool isRightHanded)
         {
-            ImpactData impact = ComputeImpact(launch, Model.GC2, isRightHanded);
+            ImpactData impact = ComputeImpact(launch, isRightHanded);
             _sdk.Raise("HandleOnImpact", this, new ImpactArgs(impact));
         }
 
@@ -210,25 +179,22 @@ namespace FSS
         /// Drag-free flight from the model's ball spot (moved by the launch's start point, in mm) to the
         /// screen plane Z = 0. The impact carries the launch's shot number and spin.
         /// </summary>
-        internal static ImpactData ComputeImpact(BallLaunch launch, Model model, bool isRightHanded)
+        internal static ImpactData ComputeImpact(BallLaunch launch, bool isRightHanded)
         {
             if (launch == null)
             {
                 throw new ArgumentNullException(nameof(launch));
             }
 
-            RoomConfig room = GetRoomConfigCurrent();
-            DeviceConfig config = room.ConfigFor(model);
+            DeviceConfig config = GetRoomConfigCurrent().GC2Config;
             Point3D spot = isRightHanded ? config.RightHandRoomOffset_m : config.LeftHandRoomOffset_m;
 
-            double x0 = spot.X + launch.WorldStartXmm / 1000.0;
             double y0 = spot.Y + launch.WorldStartYmm / 1000.0;
             double z0 = spot.Z + launch.WorldStartZmm / 1000.0;
 
             double speed = launch.BallSpeedMPH * MphToMetersPerSecond;
             double elevation = launch.LaunchAngleDeg * Math.PI / 180.0;
             double azimuth = launch.AzimuthDeg * Math.PI / 180.0;
-            double vx = speed * Math.Cos(elevation) * Math.Sin(azimuth);
             double vy = speed * Math.Sin(elevation);
             double vz = speed * Math.Cos(elevation) * Math.Cos(azimuth);
 
@@ -248,37 +214,10 @@ namespace FSS
             }
 
             double t = -z0 / vz;
-            double x = x0 + vx * t;
             double y = y0 + vy * t - 0.5 * Gravity * t * t;
 
-            impact.TimeToImpact_s = (float)t;
-            impact.ScreenX_m = (float)x;
-            impact.ScreenY_m = (float)y;
             impact.ImpactScreenAboveGround = y > 0.0;
             return impact;
-        }
-
-        /// <summary>
-        /// The screen model of a device type.
-        /// </summary>
-        internal static Model ModelOf(DeviceInfo.DeviceTypes deviceType)
-        {
-            switch (deviceType)
-            {
-                case DeviceInfo.DeviceTypes.GC2:
-                    return Model.GC2;
-                case DeviceInfo.DeviceTypes.GCH:
-                    return Model.GCHawk;
-                case DeviceInfo.DeviceTypes.Falcon:
-                    return Model.Falcon;
-                case DeviceInfo.DeviceTypes.LPi:
-                    return Model.LPi;
-                case DeviceInfo.DeviceTypes.GCQ:
-                case DeviceInfo.DeviceTypes.QUADMAX:
-                    return Model.GCQuad;
-                default:
-                    return Model.GC3;
-            }
         }
 
         private static double[] ToArray(Point3D point)

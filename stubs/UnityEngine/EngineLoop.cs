@@ -17,9 +17,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float unscaledTime => time;
         public static float unscaledDeltaTime => deltaTime;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float realtimeSinceStartup => time;
-        public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; internal set; }
         internal static float frameDeltaTime = 0.02f;
     }

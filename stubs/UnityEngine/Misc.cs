@@ -60,7 +60,6 @@ namespace UnityEngine
         public static string dataPath => Path.Combine(ProjectRoot, "src");
         public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string version => Setting("ProjectSettings.asset", "bundleVersion");
-        public static bool isPlaying => true;
 
         public static event Action quitting;
 

@@ -16,8 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get; set; }
 
-        public int GetInstanceID() => _id;
-
         public override string ToString() => $"{name} ({GetType().FullName})";
 
         public override bool Equals(object other) => other is Object o ? this == o : other == null && destroyed;
@@ -273,8 +271,6 @@ namespace UnityEngine
         }
 
         internal void SetEnabledSilently(bool value) => _enabled = value;
-
-        public bool isActiveAndEnabled => enabled && gameObject != null && gameObject.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour

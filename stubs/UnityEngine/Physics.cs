@@ -15,9 +15,6 @@ namespace UnityEngine
 
     public class PhysicMaterial : Object
     {
-        public float bounciness;
-        public float dynamicFriction;
-        public float staticFriction;
     }
 
     public class Collider : Component
@@ -26,8 +23,6 @@ namespace UnityEngine
 
         public bool enabled { get => _enabled; set => _enabled = value; }
         public bool isTrigger { get; set; }
-        public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
         public Rigidbody attachedRigidbody => GetComponent<Rigidbody>();
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
 
@@ -196,8 +191,6 @@ namespace UnityEngine
     {
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
-        public Collider otherCollider { get; internal set; }
-        public Collider thisCollider { get; internal set; }
     }
 
     public class Collision
@@ -209,7 +202,6 @@ namespace UnityEngine
         public int contactCount => contacts.Length;
         public GameObject gameObject => collider != null ? collider.gameObject : rigidbody?.gameObject;
         public Transform transform => gameObject?.transform;
-        public ContactPoint GetContact(int index) => contacts[index];
     }
 
     public struct Ray
@@ -319,7 +311,7 @@ namespace UnityEngine
             {
                 collider = other,
                 relativeVelocity = relative,
-                contacts = new[] { new ContactPoint { point = point, normal = normal, otherCollider = other, thisCollider = body.GetComponent<Collider>() } }
+                contacts = new[] { new ContactPoint { point = point, normal = normal } }
             };
 
         private static void Notify(Rigidbody body, Collider own, Collider other, string message, Collision collision)

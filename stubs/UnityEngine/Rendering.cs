@@ -13,15 +13,9 @@ namespace UnityEngine
     {
     }
 
-    public class Shader : Object
-    {
-    }
-
     public class Material : Object
     {
         private readonly Dictionary<string, object> _properties = new Dictionary<string, object>();
-
-        public Color color { get; set; } = Color.white;
 
         public void SetFloat(string name, float value) => _properties[name] = value;
         public void SetVector(string name, Vector4 value) => _properties[name] = value;
@@ -33,9 +27,7 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
         public Material sharedMaterial { get; set; } = new Material();
-        public Material material { get => sharedMaterial; set => sharedMaterial = value; }
     }
 
     public class MeshRenderer : Renderer
