@@ -371,7 +371,7 @@ public class FlightSimulationFSXPro : FlightSimulation
         _physicsProjectileRigidbody.isKinematic = false;
         _physicsProjectileRigidbody.useGravity = true;
 
-        _projectileRigidbody.maxAngularVelocity = 2000;
+        _physicsProjectileRigidbody.maxAngularVelocity = 2000;
 
         _onFlightEndedSubject.OnNext( _currentShot );
 

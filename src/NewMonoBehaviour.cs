@@ -17,13 +17,13 @@ public class NewMonoBehaviour : MonoBehaviour
     /// </summary>
     public void OpenPDF()
     {
-        FileStream openPath = File.OpenRead(Path.Combine(Application.streamingAssetsPath, "HPS_v10.pdf"));
-        MemoryStream pdfStream;
-        pdfStream = new MemoryStream();
+        using FileStream openPath = File.OpenRead(Path.Combine(Application.streamingAssetsPath, "HPS_v10.pdf"));
+        using MemoryStream pdfStream = new MemoryStream();
         openPath.CopyTo(pdfStream);
 
-        // The bytes come from the MemoryStream after the whole file has been copied into it.
-        byte[] pdfBytes = pdfStream.GetBuffer();
+        // The bytes come from the MemoryStream after the whole file has been copied into it:
+        // exactly the file's bytes, without the stream's unused capacity.
+        byte[] pdfBytes = pdfStream.ToArray();
 
        PrintPDFPlugin.Print(pdfBytes);
     }

@@ -119,6 +119,7 @@ public class ShotPredictionController : MonoBehaviour {
             }
 		}
 		_simulationTime.Stop();
+		_simulationTimeMS = _simulationTime.ElapsedMilliseconds;
 	}
 
 	void ResetPredictionBall(Vector3 position, Vector3 velocity, float maxAngularVelocity){
@@ -181,9 +182,10 @@ public class ShotPredictionController : MonoBehaviour {
 	
 	void SetupNewShot(){
 		
-		// Starts as true each shot so that CheckIsOnGroundAtStart decides the value from the first
-		// samples.
+		// Both start as true each shot so that CheckIsOnGroundAtStart decides the value from the
+		// first samples.
 		_localBallIsOnGroundAtStart = true;
+		_ballFlightIsOnGroundAtStart = true;
 		
 		_predictionShotData = new PredictionShotStruct();				
 		_predictionShotData.shotTrajectoryPositions 	= new List<SerializableVector3>();			
@@ -199,8 +201,7 @@ public class ShotPredictionController : MonoBehaviour {
 
 	/// <summary>
 	/// Once a sample is found off the ground, _ballFlightIsOnGroundAtStart stays false and later
-	/// samples skip the downward ray. It resets only when SimulationEnds copies the local flag
-	/// back.
+	/// samples skip the downward ray, until SetupNewShot sets it again for the next shot.
 	/// </summary>
 	void CheckIsOnGroundAtStart(Vector3 pos){
 		if(_ballFlightIsOnGroundAtStart){

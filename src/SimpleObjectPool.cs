@@ -24,8 +24,8 @@ public class SimpleObjectPool : MonoBehaviour
     }
 
     /// <summary>
-    /// Inactive objects count as free. When none is free, the pool grows by one, and that new
-    /// object is returned still inactive.
+    /// Inactive objects count as free and are handed out active. When none is free, the pool
+    /// grows by one, and that new object is handed out active too.
     /// </summary>
     public GameObject GetPooledObject()
     {
@@ -37,7 +37,9 @@ public class SimpleObjectPool : MonoBehaviour
                 return subObject;
             }
         }
-        return InstantiatePooledObject();
+        var newObject = InstantiatePooledObject();
+        newObject.SetActive(true);
+        return newObject;
     }
 
     public void ReturnToPool(GameObject obj)

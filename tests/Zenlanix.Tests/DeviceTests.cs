@@ -115,8 +115,12 @@ namespace Zenlanix.Tests
             var unconnected = Plug("Other", DeviceInfo.DeviceTypes.GCQ);
             await unconnected.SetClubModeAsync(true);
             Assert.Equal(StatusData.ClubMode.ClubBall, quad.GetStatus(false).BallClubMode);
+            // The club mode observable follows the modes the app sends.
+            var clubModes = new List<bool>();
+            using var subscription = SDKFacade.OnClubModeStatusUpdateObservable.Subscribe(clubModes.Add);
 
             await SDKFacade.UpdateClubModeStatusAppToDeviceAsync(StatusData.ClubMode.BallOnly);
+            Assert.Equal(new[] { true, false }, clubModes);
             await SDKFacade.UpdateSetHandednessStatusAsync(StatusData.ShotDirection.LeftHanded);
             foreach (var device in new[] { quad, hawk })
             {
@@ -209,6 +213,28 @@ namespace Zenlanix.Tests
             Assert.True(fromData.ProjectilePositions.Count > 2);
             Assert.Equal(fromData.ProjectilePositions.Count, fromData.ProjectileVelocities.Count);
             Assert.Equal(fromData.ProjectilePositions, fromPositions.ProjectilePositions);
+        }
+
+        [Fact]
+        public void EachLaunchGetsItsOwnIdentifierAndSpinJoinsTheLatestLaunch()
+        {
+            var device = Connect(Plug("GCQuad", DeviceInfo.DeviceTypes.GCQ));
+            var launches = new List<Guid>();
+            var spins = new List<Guid>();
+            _facade.OnBallLaunchCalculated += data => launches.Add(data.Guid);
+            _facade.OnSpinDataCalculated += data => spins.Add(data.Guid);
+
+            device.ReportLaunch(150f, 12f, 0f);
+            EngineLoop.RunFrames(5);
+            device.ReportLaunch(120f, 16f, 0f);
+            EngineLoop.RunFrames(5);
+            device.ReportSpin(3000f, 0f);
+            EngineLoop.RunFrames(3);
+
+            Assert.Equal(2, launches.Count);
+            Assert.DoesNotContain(Guid.Empty, launches);
+            Assert.NotEqual(launches[0], launches[1]);
+            Assert.Equal(new[] { launches[1] }, spins);
         }
 
         [Fact]

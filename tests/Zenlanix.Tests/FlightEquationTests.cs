@@ -21,6 +21,17 @@ namespace Zenlanix.Tests
         }
 
         [Fact]
+        public void SpinArgumentsDecideTheFlightAndItIsSampledAtTheTimeStep()
+        {
+            var launch = new BallLaunch { BallSpeedMPH = 150, LaunchAngleDeg = 12 };
+            var (carry, _, positions) = new GCQuadFlightEquation().GetTrajectory(launch, 3000, 0, 14.7);
+            launch.SideSpinRPM = -5000;
+            Assert.Equal(carry, new GCQuadFlightEquation().GetTrajectory(launch, 3000, 0, 14.7).carry);
+            // A flight of about six seconds in 0.1 s steps.
+            Assert.InRange(positions.Length, 40, 80);
+        }
+
+        [Fact]
         public void LevelLaunchGivesTwoPointsAndNoCarry()
         {
             var launch = new BallLaunch { BallSpeedMPH = 100, LaunchAngleDeg = 0 };

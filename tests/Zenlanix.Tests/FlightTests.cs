@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using FSS;
 using Range;
 using UniRx;
@@ -86,11 +87,43 @@ namespace Zenlanix.Tests
             Assert.True(ball.isKinematic);
             Assert.Equal(GameConstants.BallSize / 2f, ball.position.y, 3);
             Assert.True(_scene.Terrain.bounds.Contains(ball.position + Vector3.down * GameConstants.BallSize));
+            // The physics ball took over with its angular velocity cap raised.
+            Assert.Equal(2000f, ball.maxAngularVelocity);
             // The live roll ends where the single-frame prediction said, within a few metres.
             Assert.InRange(ball.position.z - RangeScene.BallStart.z, total - 5f, total + 5f);
             // The chase camera followed the flight and, once the ball went to physics, came back.
             Assert.True(EngineLoop.RunUntil(() => !chase.enabled, 2000));
             Assert.Equal(new Vector3(430f, 2f, 240f), chase.transform.position);
+        }
+
+        [Fact]
+        public void PredictionEndsWhenTheBallRollsOffTheTerrain()
+        {
+            IShot predicted = null;
+            CoreServiceLocator.Instance.ShotProcessingSystem.OnSimulatedTotalDistanceProcessed += s => predicted = s;
+            // The terrain ends 250 m downrange: the ball lands on it and rolls off its end.
+            _scene.Terrain.size = new Vector3(400f, 1f, 100f);
+
+            var shot = Task.Run(() => HitShot(3000f, 0f));
+            Assert.True(shot.Wait(TimeSpan.FromSeconds(60)), "the single-frame prediction never ended");
+            Assert.True(EngineLoop.RunUntil(() => predicted != null, 50));
+            Assert.Same(shot.Result, predicted);
+        }
+
+        [Fact]
+        public void FlightProcessorGivesNothingWithoutACameraAndLeavesTheCameraOnItsRig()
+        {
+            var launch = new BallLaunch { BallSpeedMPH = 150f, LaunchAngleDeg = 12f };
+            var flight = new SDKDataModel.ProjectileData { FlightWithSpin = new FlightEquation().GetTrajectorySynchronous(launch, 1000, -100) };
+            var processor = new FlightProcessor();
+            Assert.Empty(processor.ProcessFlight(flight).flightPath);
+
+            var camera = _scene.HittingCamera.GetComponent<Camera>();
+            var rig = new GameObject("CameraRig");
+            camera.transform.SetParent(rig.transform);
+            processor.SetCameraData(camera);
+            Assert.NotEmpty(processor.ProcessFlight(flight).flightPath);
+            Assert.Same(rig.transform, camera.transform.parent);
         }
 
         [Fact]

@@ -36,7 +36,7 @@ namespace Zenlanix.Tests
         [Fact]
         public void FullMessageGivesLaunchSpinAndClub()
         {
-            bool ok = GC2Parser.GetShotData("SN=1234,ID=7,SP=150.5,EL=12.25,AZ=-1.5,BS=3000,SS=-250,CS=105,HP=2.5,FC=1", out var ball, out var spin, out var club);
+            bool ok = GC2Parser.GetShotData("SN=1234,ID=7,SP=150.5,EL=12.25,AZ=-1.5,BS=3000,SS=-250,CS=105,HP=2.5,FC=1,FA=16.04", out var ball, out var spin, out var club);
 
             Assert.True(ok);
             Assert.Equal(150.5f, ball.Data.BallSpeedMPH);
@@ -47,6 +47,7 @@ namespace Zenlanix.Tests
             Assert.Equal(-250f, spin.Data.SideSpinRPM);
             Assert.Equal(105f, club.Data.ClubSpeedMPH);
             Assert.Equal(2.5f, club.Data.HorizontalPathDeg);
+            Assert.Equal(16.04f, club.Data.FAxisDeg);
             // Fields the message leaves out stand at the "not measured" value.
             Assert.Equal(CoreServiceLocator.Instance.SDKDataSource.MaxFloat, club.Data.LoftDeg);
         }

@@ -150,8 +150,10 @@ namespace Zenlanix.Tests
             Assert.True(first.activeSelf);
             Assert.Same(host.transform.GetChild(1).gameObject, pool.GetPooledObject());
             var grown = pool.GetPooledObject();
-            Assert.False(grown.activeSelf);
-            Assert.Equal(3, host.transform.childCount);
+            Assert.True(grown.activeSelf);
+            // The grown object is in use, so the next request grows the pool again.
+            Assert.NotSame(grown, pool.GetPooledObject());
+            Assert.Equal(4, host.transform.childCount);
 
             first.transform.SetParent(null);
             pool.ReturnToPool(first);

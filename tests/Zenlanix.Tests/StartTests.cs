@@ -96,6 +96,14 @@ namespace Zenlanix.Tests
             EngineLoop.RunFrame();
             Assert.False(camera.enabled);
             Assert.True(_scene.BackgroundCamera.gameObject.activeSelf);
+
+            // A second initialization adds no handler, and a reloaded scene's handlers replace the old ones.
+            int Handlers() => EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent.GetInvocationList().Length;
+            int handlers = Handlers();
+            _scene.HittingCamera.InitializeAsync();
+            RangeScene.Load();
+            EngineLoop.RunFrame();
+            Assert.Equal(handlers, Handlers());
         }
     }
 }

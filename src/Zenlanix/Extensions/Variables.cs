@@ -82,7 +82,7 @@ namespace Zenlanix.Extensions
 
 		/// <summary>
 		/// A field is checked only when the caller's file name equals
-		/// field.DeclaringType.ToString(). A destroyed Unity object whose ToString returns "null"
+		/// field.DeclaringType.Name. A destroyed Unity object whose ToString returns "null"
 		/// also counts as unassigned.
 		/// </summary>
 		public static void CheckForSerializeFieldNulls(this MonoBehaviour obj, bool serializedOnly = true, [CallerFilePath] string callerPath = "")
@@ -95,7 +95,7 @@ namespace Zenlanix.Extensions
 
 			foreach (FieldInfo field in allFields)
 			{
-				if (Path.GetFileNameWithoutExtension(callerPath).Equals(field.DeclaringType.ToString()))
+				if (Path.GetFileNameWithoutExtension(callerPath).Equals(field.DeclaringType.Name))
 				{
 					if (serializedOnly || field.IsPrivate == false)
 					{

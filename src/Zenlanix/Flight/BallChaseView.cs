@@ -92,6 +92,11 @@ namespace Zenlanix.Flight
             EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent += HandleEvent;
         }
 
+        private void OnDestroy()
+        {
+            EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent -= HandleEvent;
+        }
+
         private void HandleEvent(bool state)
         {
             StartCoroutine(ClearCameraView(state));

@@ -91,14 +91,20 @@ namespace Zenlanix.Flight
 
         private Vector3 CalculateImpactOffset()
         {
+            // Without a camera there is nothing to start from; ConvertToVector3 then returns an
+            // empty result.
+            if (!_flightCamera)
+                return Vector3.zero;
+
             // Unity's overloaded bool check on the Transform: it falls back to the camera
             // transform when none is assigned or it has been destroyed.
             if (!_ballStartPoint)
                 _ballStartPoint = _flightCamera.transform;
             
-            // This unparents the camera itself when it is used as the start point, so its world
-            // pose no longer follows its old parent.
-            _ballStartPoint.parent = null;
+            // A separate start point is detached from its parent; a camera used as the start point
+            // stays on its rig.
+            if (!_ballStartPoint.GetComponent<Camera>())
+                _ballStartPoint.parent = null;
 
             // Puts the impact height half the screen height below the start point, raised by
             // 0.0508.

@@ -96,6 +96,7 @@ namespace Zenlanix.Flight
         protected const int RayTerrainDistance = 5;
         protected const int RayMaxDistance = 5;
         protected const int DebugRayDuration = 5;
+        protected const int MaxSingleFrameRollSteps = 3000;
 
         protected IDisposable _monitorBallRollDisposable = null;
         
@@ -239,8 +240,9 @@ namespace Zenlanix.Flight
                     CheckContainsScreenImpact(_projectileRigidbody, _display2ScreenImpactBoxCollider);
                 }
                 
-                // Faces the ball along the recorded velocity; a zero velocity vector here gives
-                // LookRotation no direction.
+                // Moves the ball to the recorded sample and faces it along the recorded velocity;
+                // a zero velocity vector here gives LookRotation no direction.
+                _projectileTransform.position = _positions[index];
                 _projectileTransform.rotation = Quaternion.Euler(Quaternion.LookRotation(_velocities[index]).eulerAngles);
                 RenderLines(index);
             }
@@ -357,17 +359,19 @@ namespace Zenlanix.Flight
 
         protected virtual void SwitchToPhysics(int index)
         {
-            _projectileRigidbody.isKinematic = false;
-            // Physics continues from the recorded velocity at the hand-off sample so the motion
-            // carries on without a jump.
-            _projectileRigidbody.velocity = _velocities[index];
+            _physicsProjectileRigidbody.isKinematic = false;
+            _physicsProjectileRigidbody.useGravity = true;
+            // The physics ball continues from the recorded position and velocity at the hand-off
+            // sample so the motion carries on without a jump.
+            _physicsProjectileRigidbody.transform.position = _positions[index];
+            _physicsProjectileRigidbody.velocity = _velocities[index];
 
             if (index == _positions.Count - 1)
             {
                 _isInitialFlightInProgress = false;
             }
 
-            _projectileRigidbody.maxAngularVelocity = MaxAngularVelocity;
+            _physicsProjectileRigidbody.maxAngularVelocity = MaxAngularVelocity;
             var backspin = 0f;
             var sideSpin = 0f;
             if(_currentShot.BallData != null)
@@ -377,15 +381,15 @@ namespace Zenlanix.Flight
             }
             // AngularVelocityFactor turns rpm into rad/s (2π/60); for example 3000 rpm backspin
             // gives about 314 rad/s, within the MaxAngularVelocity cap set above.
-            _projectileRigidbody.angularVelocity = new Vector3(
+            _physicsProjectileRigidbody.angularVelocity = new Vector3(
                 AngularVelocityFactor * -backspin, 
                 AngularVelocityFactor * -sideSpin,
                 0);
             EventManager.Instance.GetEvent<OnFlightStatusEvent>().InvokeBool(true);
             EventManager.Instance.InvokeBool<OnChaseCameraSwitchOnPhysics>(true);
 
-            // Finish handling waits on the physics ball's speed; ResetPhysics makes that ball
-            // kinematic with zero velocity, which satisfies the check at once.
+            // Finish handling waits until the physics ball, now moving, slows under the roll
+            // threshold.
             _checkRigidBodyRoutine = StartCoroutine(CheckRigidbody());
         }
 
@@ -589,10 +593,12 @@ namespace Zenlanix.Flight
                 }
 
                 // Steps until the ground checker reports contact and speed drops under
-                // RollThreshold; if that is never reached this loop does not end.
+                // RollThreshold, or for at most MaxSingleFrameRollSteps steps (60 s) when that is
+                // never reached, e.g. when the ball rolls off the terrain.
+                var rollSteps = 0;
                 while (_isSingleFrameRolling) 
                 {
-                    if (SingleFrameIsBallFinishedRolling(_simulatedRigidBody))
+                    if (SingleFrameIsBallFinishedRolling(_simulatedRigidBody) || ++rollSteps > MaxSingleFrameRollSteps)
                     {
                         _isSingleFrameRolling = false; 
                     }

@@ -39,6 +39,8 @@ namespace Zenlanix.Flight
 			_hittingViewCamera = GetComponentInChildren<Camera>();
 			// Raises the camera to half the reported screen height and keeps its x and z.
 			_hittingViewCamera.transform.position = new Vector3(_hittingViewCamera.transform.position.x, _dataSource.ScreenHeight / 2f, _hittingViewCamera.transform.position.z);
+			// Removed first so that a second initialization does not subscribe twice.
+			EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent -= HandleCamera;
 			EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent += HandleCamera;
 			CoreServiceLocator.Instance.ShotProcessingSystem.SetCameraData(_hittingViewCamera);
 
@@ -143,6 +145,11 @@ namespace Zenlanix.Flight
 		{
 			CoreServiceLocator.Instance.DeviceEvents.OnDeviceConnected -= HandleOnDeviceConnected;
 			CoreServiceLocator.Instance.DeviceEvents.OnHitZoneDataRecieved -= HandleOnHitZoneDataRecieved;
+		}
+
+		private void OnDestroy()
+		{
+			EventManager.Instance.GetEvent<OnCameraResizerEvent>().boolEvent -= HandleCamera;
 		}
 
 		private void HandleOnHitZoneDataRecieved(FSS.HitZoneData.PixelPoint obj)

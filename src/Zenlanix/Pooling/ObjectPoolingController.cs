@@ -44,10 +44,10 @@ namespace Zenlanix.Pooling
 
         public void Dispose()
         {
-            // Null entries are skipped, which covers components that GetComponent did not find and
-            // objects Unity has already destroyed.
+            // Null entries are skipped, which covers components that GetComponent did not find and,
+            // through Unity's null check, objects Unity has already destroyed.
             foreach (var allocation in queueOfPoolables) {
-                if (allocation != null)
+                if (allocation as Object)
                     Destroy (allocation.GetTransform().gameObject);
             }
 

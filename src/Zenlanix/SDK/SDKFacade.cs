@@ -472,7 +472,8 @@ namespace Zenlanix.SDK
         /// <param name="isClubModeEnabled">If set to <c>true</c> is club mode enabled.</param>
         static async Task SetClubTrackingModeAsync(bool isClubModeEnabled)
         {
-            foreach (Device device in _connectedDevices)
+            // A copy, since devices can connect or disconnect while a command is awaited.
+            foreach (Device device in new List<Device>(_connectedDevices))
             {
                 await device.SetClubModeAsync(isClubModeEnabled);
             }
@@ -484,7 +485,7 @@ namespace Zenlanix.SDK
         /// <param name="isRightHanded">If set to <c>true</c> is right handed.</param>
         static async Task SetHandednessAsync(bool isRightHanded)
         {
-            foreach (Device device in _connectedDevices)
+            foreach (Device device in new List<Device>(_connectedDevices))
             {
                 await device.SetHandednessAsync(isRightHanded);
             }
@@ -628,8 +629,9 @@ namespace Zenlanix.SDK
                     _sdkDataModel.IsAcceptingLaunches = true;
 
                     //Calculate Ball Trajectory
-                    _sdkDataModel.CurrentShotGuid = new Guid();
+                    _sdkDataModel.CurrentShotGuid = Guid.NewGuid();
                     var projectileData = new SDKDataModel.ProjectileData();
+                    projectileData.Guid = _sdkDataModel.CurrentShotGuid;
                     projectileData.BallLaunch = args.Data;
                     projectileData.AltimeterData = new AltimeterData();
 
@@ -866,6 +868,7 @@ namespace Zenlanix.SDK
             {
                 _ballClubMode = ballClubMode;
                 bool isBallClubMode = (ballClubMode == StatusData.ClubMode.DRIVER ? true : false);
+                _onClubModeStatusUpdateSubject.OnNext(isBallClubMode);
                 await SDKFacade.SetClubTrackingModeAsync(isBallClubMode);
                 if (OnClubModeStatusReceived != null)
                 {
@@ -1498,8 +1501,8 @@ namespace Zenlanix.SDK
                 // speed.
                 clubProjectileData.ClubSpeedMPH = shot.ClubData.ClubSpeed_MS * 2.23694F;
                 clubProjectileData.ClubSpeedAtImpactMPH = shot.ClubData.ClubSpeedAtImpact_MS * 2.23694F;
-                clubProjectileData.VerticalPathDeg = shot.ClubData.FaceImpactVertical_MM;
-                clubProjectileData.HorizontalPathDeg = shot.ClubData.FaceImpactHorizontal_MM;
+                clubProjectileData.VerticalPathDeg = shot.ClubData.AngleOfAttack_DEG;
+                clubProjectileData.HorizontalPathDeg = shot.ClubData.ClubPath_DEG;
                 clubProjectileData.FaceAngleDeg = shot.ClubData.FaceToTarget_DEG;
                 clubProjectileData.LieDeg = shot.ClubData.Lie_DEG;
                 clubProjectileData.LoftDeg = shot.ClubData.Loft_DEG;

@@ -82,7 +82,7 @@ namespace Zenlanix.ShotProcessing
 				launch.BallSpeedMPH, 
 				launch.LaunchAngleDeg,
 				total_rpm, 
-				launch.SideSpinRPM, 
+				sideSpin, 
 				launch.AzimuthDeg,
 				pressureInPSI * 68.947, 
 				0.1, 
@@ -146,8 +146,8 @@ namespace Zenlanix.ShotProcessing
 
 			carry = 0.0;
 	        totalDistance = 0.0;
-            //define tem, time stop, which is not important
-	        double tem = 0.5;
+            //tem is the integration time step, taken from timeStep
+	        double tem = timeStep;
             //Initial vector velocity of ball, convert from mph to ft/s
 	        var ss = VelocityMph * 88f / 60f;
 	        var x = 0f;

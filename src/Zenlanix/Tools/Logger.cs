@@ -126,8 +126,8 @@ namespace Zenlanix.Tools
         /// </summary>
         static string GenerateMessage(string message = "", int indent = -1)
         {
-            // Get your current method
-            var sFrame = new System.Diagnostics.StackTrace(true).GetFrame(1);
+            // Get the method that called the Log method: frame 1 is that Log method itself
+            var sFrame = new System.Diagnostics.StackTrace(true).GetFrame(2);
             var method = sFrame?.GetMethod();
             var className = sFrame?.GetFileName();
 

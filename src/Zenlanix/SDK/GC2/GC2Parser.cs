@@ -90,7 +90,7 @@ namespace Zenlanix.SDK.GC2
             data.LoftDeg = GetClubValue("LF");
             data.HorizontalImpact_mm = GetClubValue("HI");
             data.VerticalImpact_mm = GetClubValue("VI");
-            data.FAxisDeg = GetClubValue("F-AXIS");
+            data.FAxisDeg = GetClubValue("FA");
             data.EffectiveLoftDeg = GetClubValue("LE");
             data.ClosingRateDegSec = GetClubValue("CR"); 
             data.ClubSpeedAtImpactMPH = GetClubValue("SI");

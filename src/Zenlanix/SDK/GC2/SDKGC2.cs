@@ -281,8 +281,8 @@ namespace Zenlanix.SDK.GC2
         bool _isRefreshing = false;
         public async Task<List<GC2Device>> SearchForDevices()
         {
-            // A call during a running search returns the shared list at once, which that search
-            // may still be clearing or filling.
+            // A call during a running search returns the previous search's list at once; the
+            // running search fills a list of its own.
             if (_isRefreshing)
             {
                 return _devicesGC2;
@@ -306,7 +306,7 @@ namespace Zenlanix.SDK.GC2
                 _isRefreshing = false;
             }
 
-            // Callers receive the same list instance, which the next search clears.
+            // Callers receive this search's list; the next search builds a new one.
             return _devicesGC2;
         }
 
@@ -360,13 +360,18 @@ namespace Zenlanix.SDK.GC2
         /// </summary>
         private void FindGC2Devices()
         {
-            _devicesGC2.Clear();
+            // Filled apart and swapped in at the end, so a list handed to a caller never changes.
+            var foundDevices = new List<GC2Device>();
 
             FS_LMON_STATUS[] lmMonStatus = new FS_LMON_STATUS[8];
             int numberOfQuads = 0;
             // Room for 8 records of 68 bytes, 544 bytes in all. The 8 must stay equal to
             // MaxLaunchMonitors, the limit passed to the library.
             IntPtr pLaunchMonitors = Marshal.AllocHGlobal(8 * Marshal.SizeOf(typeof(FS_LMON_STATUS)));
+
+            // The buffer starts as the empty records, copied one struct at a time.
+            for (int i = 0; i < lmMonStatus.Length; i++)
+                Marshal.StructureToPtr(lmMonStatus[i], pLaunchMonitors + i * Marshal.SizeOf(typeof(FS_LMON_STATUS)), false);
 
             // numberOfQuads receives the count. With none reported it stays 0 and the list ends
             // empty.
@@ -409,9 +414,10 @@ namespace Zenlanix.SDK.GC2
                 device.HMTConnected = GetHMTSerialNumber(i) > 0;
                 device.LMindex = devices[i].LMIndex;
                 device.Firmware = devices[i].FirmwareVers;
-                _devicesGC2.Add(device);
+                foundDevices.Add(device);
             }
             Marshal.FreeHGlobal(pLaunchMonitors);
+            _devicesGC2 = foundDevices;
         }
 
         /// <summary>
@@ -649,11 +655,13 @@ namespace Zenlanix.SDK.GC2
         }
 
         /// <summary>
-        /// Each call overwrites _gc2Pointer with a new handle for sender. The handle keeps the
-        /// device reachable while the library holds its IntPtr.
+        /// Each call frees the previous handle and sets _gc2Pointer to a new handle for sender. The
+        /// handle keeps the device reachable while the library holds its IntPtr.
         /// </summary>
         private int SetEventCallback(FsEventCallback eventCallback, GC2Device sender)
         {
+            if (_gc2Pointer.IsAllocated)
+                _gc2Pointer.Free();
             _gc2Pointer = GCHandle.Alloc(sender);
             return FS_SetEventCallback(eventCallback, (IntPtr)_gc2Pointer);
         }
@@ -738,9 +746,8 @@ namespace Zenlanix.SDK.GC2
                         // device can already arrive while handlers run.
                         SetEventCallback(_fsLibEventCb, device);
                         CheckGC2Status();
-                        // Any result above -1 counts here, including 0; -1 comes only from a
-                        // thrown call.
-                        device.HMTConnected = GetHMTSerialNumber(device.LMindex)>-1;
+                        // Only a positive HMT serial counts as connected, as in the search.
+                        device.HMTConnected = GetHMTSerialNumber(device.LMindex)>0;
                         EventArgs eargs = new EventArgs();
                         _deviceEventHandler.HandleOnConnect(device, eargs);
                     }
@@ -769,6 +776,8 @@ namespace Zenlanix.SDK.GC2
 
                     device.mGC2USBLogicallyConnected = false;
                     FS_SetEventCallback(null, System.IntPtr.Zero);
+                    if (_gc2Pointer.IsAllocated)
+                        _gc2Pointer.Free();
                     _deviceEventHandler.HandleOnDisconnect(device, new EventArgs());
                     // HandleOnDisconnect runs before the device's own OnDisconnect subscribers.
                     device.Disconnect();
